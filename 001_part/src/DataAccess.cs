@@ -215,7 +215,7 @@ public static class DataAccess
         {
             string komut = "spAboneHareketleri";
             dbManager.DataCommand.Parameters.Add("@FirmaID", SqlDbType.Int).Value = aboneHareket.FirmaID;
-            dbManager.DataCommand.Parameters.Add("@AboneID", SqlDbType.Int).Value = aboneHareket.ID;
+            dbManager.DataCommand.Parameters.Add("@AboneID", SqlDbType.Int).Value = aboneHareket.AboneID;
             dbManager.DataCommand.Parameters.Add("@BasTar", SqlDbType.Date).Value = aboneHareket.BasTar;
             dbManager.DataCommand.Parameters.Add("@BitTar", SqlDbType.Date).Value = aboneHareket.BitTar;
             DataTable response = dbManager.GetDataTable(komut, CommandType.StoredProcedure);

@@ -16,6 +16,7 @@ namespace Model
             FirmaID = 0;
             AdSoyad = "";
             AboneNo = "";
+            SayacNo = "";
             Telefon = "";
             Tc = "";
             // Bakiye is a float, so money amounts carry single-precision rounding.
@@ -34,10 +35,6 @@ namespace Model
         [DataMember]
         public string AboneNo { get; set; }
 
-        /// <summary>
-        /// This string is not set in the constructor, so it starts null while the other strings
-        /// start empty.
-        /// </summary>
         [DataMember]
         public string SayacNo { get; set; }
 

@@ -8,7 +8,7 @@ public class Veritabani
 {
     public Veritabani()
     {
-        var sunucu = SqlServerStub.SqlServer.Start(0, "Database.sql");
+        var sunucu = SqlServerStub.SqlServer.Start(0, System.IO.Path.Combine(AppContext.BaseDirectory, "Database.sql"));
         Environment.SetEnvironmentVariable("DB_CONNECTION", $"Server=127.0.0.1,{sunucu.Port};User ID=sa;Password=sa");
     }
 }

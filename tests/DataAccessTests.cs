@@ -65,7 +65,7 @@ public class DataAccessTests : IClassFixture<Veritabani>
         Assert.Equal("", abone.SayacNo);
         abone.AdSoyad = "Ayşe Yılmaz";
         Assert.True(DataAccess.SetAbone(abone));
-        Assert.Equal("Ayşe Yılmaz", Assert.Single(DataAccess.GetListAbone(new Abone { FirmaID = 1, ID = abone.ID })).AdSoyad);
+        Assert.Equal("Ayşe Yılmaz", Assert.Single(DataAccess.GetListAbone(new Abone { FirmaID = 1, AboneNo = "S1" })).AdSoyad);
 
         Assert.Null(YeniAbone("S2", aktifmi: false));
         var hepsi = DataAccess.GetListAbone(new Abone { FirmaID = 1 });

@@ -68,6 +68,7 @@ public class DataAccessTests : IClassFixture<Veritabani>
         Assert.Equal("Ayşe Yılmaz", Assert.Single(DataAccess.GetListAbone(new Abone { FirmaID = 1, AboneNo = "S1" })).AdSoyad);
 
         Assert.Null(YeniAbone("S2", aktifmi: false));
+        Assert.Equal("S1", Assert.Single(DataAccess.GetListAbone(new Abone { FirmaID = 1, ID = abone.ID })).AboneNo);
         var hepsi = DataAccess.GetListAbone(new Abone { FirmaID = 1 });
         Assert.Contains(hepsi, a => a.ID == abone.ID);
         Assert.DoesNotContain(hepsi, a => a.AboneNo == "S2");

@@ -145,8 +145,6 @@ public sealed class SqlServer
 /// <summary>Reads RPC parameters: TYPE_INFO and values of the types SqlClient sends.</summary>
 internal sealed class TdsReader(byte[] data, int at)
 {
-    public static readonly Encoding Ansi = CodePagesEncodingProvider.Instance.GetEncoding(1254)!;
-
     public bool More => at < data.Length && data[at] != 0xFF && data[at] != 0x80;
 
     public byte U8() => data[at++];
@@ -184,7 +182,7 @@ internal sealed class TdsReader(byte[] data, int at)
         if (type is 0xE7 or 0xA7)
         {
             byte[] bytes = max == 0xFFFF ? Plp() : U16() is var n and not 0xFFFF ? Bytes(n) : null;
-            return bytes == null ? null : (type == 0xE7 ? Encoding.Unicode : Ansi).GetString(bytes);
+            return bytes == null ? null : (type == 0xE7 ? Encoding.Unicode : TokenWriter.Ansi).GetString(bytes);
         }
         int length = U8();
         if (length == 0)

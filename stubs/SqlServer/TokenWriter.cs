@@ -9,6 +9,7 @@ internal sealed class TokenWriter
 {
     // Turkish_CI_AS: the client encodes varchar parameters by its code page, 1254.
     private static readonly byte[] Collation = [0x1F, 0x04, 0xD0, 0x00, 0x00];
+    public static readonly Encoding Ansi = CodePagesEncodingProvider.Instance.GetEncoding(1254)!;
 
     private readonly MemoryStream buffer = new();
     private readonly BinaryWriter w;

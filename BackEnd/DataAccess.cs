@@ -50,7 +50,7 @@ public static class DataAccess
 
             while (reader.Read())
             {
-                Model.Abone model = new Model.Abone
+                Abone model = new Abone
                 {
                     ID = Helper.Helper.ToInt32(reader["ID"]),
                     AdSoyad = reader["AdSoyad"].ToString(),
@@ -72,7 +72,7 @@ public static class DataAccess
     }
     public static Ayarlar GetAyarlar(int firmaID)
     {
-        Ayarlar model = new Model.Ayarlar();
+        Ayarlar model = new Ayarlar();
         using (DbManager.DbManager dbManager = new DbManager.DbManager())
         {
             string komut = @"SELECT * FROM SAyarlar WHERE FirmaID =@FirmaID";
@@ -183,7 +183,7 @@ public static class DataAccess
 
             while (reader.Read())
             {
-                Model.AboneHareket model = new Model.AboneHareket
+                AboneHareket model = new AboneHareket
                 {
                     ID = Helper.Helper.ToInt32(reader["ID"]),
                     AboneID = Helper.Helper.ToInt32(reader["AboneID"]),
@@ -218,9 +218,7 @@ public static class DataAccess
             dbManager.DataCommand.Parameters.Add("@AboneID", SqlDbType.Int).Value = aboneHareket.AboneID;
             dbManager.DataCommand.Parameters.Add("@BasTar", SqlDbType.Date).Value = aboneHareket.BasTar;
             dbManager.DataCommand.Parameters.Add("@BitTar", SqlDbType.Date).Value = aboneHareket.BitTar;
-            DataTable response = dbManager.GetDataTable(komut, CommandType.StoredProcedure);
-
-            return response;
+            return dbManager.GetDataTable(komut, CommandType.StoredProcedure);
         }
     }
 

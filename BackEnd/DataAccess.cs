@@ -161,7 +161,7 @@ public static class DataAccess
 
             while (reader.Read())
             {
-                model.IlkSayac = Helper.Helper.ToInt32(reader["Ilksayac"]);
+                model.IlkSayac = Helper.Helper.ToInt32(reader["IlkSayac"]);
                 model.SonSayac = Helper.Helper.ToInt32(reader["SonSayac"]);
             }
 
@@ -189,7 +189,7 @@ public static class DataAccess
                     AboneID = Helper.Helper.ToInt32(reader["AboneID"]),
                     IlkSayac = Helper.Helper.ToInt32(reader["IlkSayac"]),
                     SonSayac = Helper.Helper.ToInt32(reader["SonSayac"]),
-                    TuketimMiktari = Helper.Helper.ToInt32(reader["Tuketimmiktari"]),
+                    TuketimMiktari = Helper.Helper.ToInt32(reader["TuketimMiktari"]),
                     TuketimTutari = Helper.Helper.ToSingle(reader["TuketimTutari"]),
                     Toplam = Helper.Helper.ToSingle(reader["Toplam"]),
                     Odenen = Helper.Helper.ToSingle(reader["Odenen"]),

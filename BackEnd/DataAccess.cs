@@ -396,7 +396,7 @@ public static class DataAccess
         }
     }
 
-    public static void SetYaziciAyar(YaziciAyar ayars)
+    public static void SetYaziciAyar(YaziciAyar yaziciAyar)
     {
         using (DbManager.DbManager dbManager = new DbManager.DbManager())
         {
@@ -413,7 +413,7 @@ public static class DataAccess
                 dt.Columns.Add("SatirNumarasi", typeof(int));
                 dt.Columns.Add("SutunNumarasi", typeof(int));
 
-                foreach (var item in ayars.YaziciAyarDetayis)
+                foreach (var item in yaziciAyar.YaziciAyarDetayis)
                 {
                     dt.Rows.Add(new object[]
                     {
@@ -430,14 +430,14 @@ public static class DataAccess
 
                 SqlParameter[] prm = new SqlParameter[]
                 {
-                    new SqlParameter("@ID",ayars.ID),
-                    new SqlParameter("@FirmaID",ayars.FirmaID),
-                    new SqlParameter("@CiktiAdi",ayars.CiktiAdi),
-                    new SqlParameter("@SayfaTipi",ayars.SayfaTipi),
-                    new SqlParameter("@SolBosluk",ayars.SolBosluk),
-                    new SqlParameter("@SagBosluk",ayars.SagBosluk),
-                    new SqlParameter("@UstBosluk",ayars.UstBosluk),
-                    new SqlParameter("@AltBosluk",ayars.AltBosluk),
+                    new SqlParameter("@ID",yaziciAyar.ID),
+                    new SqlParameter("@FirmaID",yaziciAyar.FirmaID),
+                    new SqlParameter("@CiktiAdi",yaziciAyar.CiktiAdi),
+                    new SqlParameter("@SayfaTipi",yaziciAyar.SayfaTipi),
+                    new SqlParameter("@SolBosluk",yaziciAyar.SolBosluk),
+                    new SqlParameter("@SagBosluk",yaziciAyar.SagBosluk),
+                    new SqlParameter("@UstBosluk",yaziciAyar.UstBosluk),
+                    new SqlParameter("@AltBosluk",yaziciAyar.AltBosluk),
                     new SqlParameter("@TypeYaziciAyarDetay",dt),
                 };
 
